@@ -11,6 +11,7 @@
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
+#include <time.h>
 
 /* ---- structs mirroring src/Native ------------------------------------------------------------ */
 
@@ -95,11 +96,21 @@ enum {
 
 /* ---- the simulated cards --------------------------------------------------------------------- */
 
+/* A timer, the watchdog or a counter. Timers and the watchdog count real time in counts of tick_ns,
+ * from t0, and have run `periods` whole counts since; a counter counts edges of its digital input. */
+typedef struct {
+    uint8_t init, started, trigger, expired, irq;
+    uint32_t reload, options, value;
+    uint64_t tick_ns, t0, periods;
+} unit_t;
+
 typedef struct {
     CALLALOR_DEVICE info;
     uint32_t outputs;    /* inputs read the outputs back (loopback) */
     uint32_t directions; /* bit p set: port p is an output port */
     uint8_t memory, vcc, cc;
+    uint32_t custom_hz;
+    unit_t timer[3], watchdog[1], counter[3];
 } card_t;
 
 #define NCARDS 2
@@ -143,21 +154,28 @@ static uint32_t fail(int function, int reason, const char *fmt, ...)
     return (uint32_t)CALLALOR_API << 31 | (uint32_t)cur.domain << 24 | (uint32_t)function << 8 | (uint32_t)reason;
 }
 
-/* Names the call for its errors, takes the lock and finds the card; NULL (lock released) if none. */
+static void advance(card_t *c);
+
+/* Names the call for its errors, takes the lock, finds the card and brings its timers up to now;
+ * NULL (lock released) if there is no such card. */
 static card_t *enter(const char *name, int domain, int function, const char *id, uint32_t *rc)
 {
     cur.name = name, cur.domain = domain, cur.function = function;
     pthread_mutex_lock(&lock);
     for (card_t *c = cards; c < cards + NCARDS; c++)
-        if (strcmp(c->info.id, id) == 0) return c;
+        if (strcmp(c->info.id, id) == 0) {
+            advance(c);
+            return c;
+        }
     *rc = fail(F_ENSURE_ID, R_INVALID_ID, "no card with id '%s'", id);
     pthread_mutex_unlock(&lock);
     return NULL;
 }
 
-#define ENTER(domain, function, id) \
-    uint32_t rc = 0; card_t *c = enter(__func__, domain, function, id, &rc); if (!c) return rc
-#define LEAVE pthread_mutex_unlock(&lock); return rc
+#define ENTER_AS(name, domain, function, id) \
+    uint32_t rc = 0; card_t *c = enter(name, domain, function, id, &rc); if (!c) return rc
+#define ENTER(domain, function, id) ENTER_AS(__func__, domain, function, id)
+#define LEAVE do { pthread_mutex_unlock(&lock); return rc; } while (0)
 
 size_t CallaLorGetLastError(char *error_message, size_t max_len)
 {
@@ -207,6 +225,7 @@ uint32_t CallaLorGetDeviceStructFromDeviceName(const char *device_id, CALLALOR_D
 static const DIGITAL_INFORMATIONS *digital(const card_t *c) { return &c->info.functions.digital; }
 static uint32_t bits(unsigned n) { return n >= 32 ? 0xFFFFFFFFu : (1u << n) - 1; }
 static uint32_t inputs(const card_t *c) { return c->outputs & bits(digital(c)->number_inputs); }
+static void inputs_changed(card_t *c, uint32_t before);
 
 /* Output write: with output memory on, only the channels in mask change; off, the channels set become
  * the whole output state. A channel of an input port can't be written. */
@@ -218,8 +237,10 @@ static uint32_t write_outputs(card_t *c, uint32_t mask, uint8_t value)
     for (unsigned p = 0; p < digital(c)->number_of_ports; p++)
         if ((mask >> 8 * p & 0xFF) && !(c->directions >> p & 1))
             return fail(F_WRITE_DIGOUT, R_CONFIG_ERROR, "port %u of card %s is an input port", p, c->info.id);
+    uint32_t before = inputs(c);
     if (c->memory) c->outputs = value ? c->outputs | mask : c->outputs & ~mask;
     else c->outputs = value ? mask : 0;
+    if (inputs(c) != before) inputs_changed(c, before);
     return 0;
 }
 
@@ -337,4 +358,258 @@ uint32_t CallaLorGetDigitalOutputsStatusOnPort(const char *device_id, uint8_t po
     ENTER(D_DIGIO, F_GET_DIGOUT_STATUS, device_id);
     if (!(rc = check_port(c, port_number))) *output_status = c->outputs >> 8 * port_number & 0xFF;
     LEAVE;
+}
+
+/* ---- timers, the watchdog and counters ------------------------------------------------------- */
+
+static uint64_t now_ns(void)
+{
+    struct timespec t;
+    clock_gettime(CLOCK_MONOTONIC, &t);
+    return (uint64_t)t.tv_sec * 1000000000u + (uint64_t)t.tv_nsec;
+}
+
+static int counts_up(const unit_t *u) { return u->options & COUNT_DIRECTION_UP; }
+static uint32_t start_value(const unit_t *u) { return counts_up(u) ? 0 : u->reload; }
+static uint32_t end_value(const unit_t *u) { return counts_up(u) ? u->reload : 0; }
+
+static void restart(unit_t *u)
+{
+    u->t0 = now_ns(), u->periods = 0, u->value = start_value(u);
+}
+
+/* A count reached its end. */
+static void expire(card_t *c, unit_t *u, int domain, unsigned index)
+{
+    (void)c, (void)domain, (void)index;
+    u->expired = 1;
+}
+
+/* Brings a running timer or watchdog up to now: it expires at the end of each count and counts
+ * again, unless it is single-cycle (the watchdog always is) and stops at the end value. */
+static void run_clock(card_t *c, unit_t *u, int domain, unsigned index, uint64_t now)
+{
+    if (!u->started) return;
+    uint64_t n = (now - u->t0) / u->tick_ns;
+    if ((domain == D_WATCHDOG || u->options & SINGLE_CYCLE) && n >= u->reload) {
+        u->started = 0, u->value = end_value(u);
+        expire(c, u, domain, index);
+        return;
+    }
+    for (; u->periods < n / u->reload; u->periods++) expire(c, u, domain, index);
+    n %= u->reload;
+    u->value = counts_up(u) ? (uint32_t)n : u->reload - (uint32_t)n;
+}
+
+static void advance(card_t *c)
+{
+    uint64_t now = now_ns();
+    for (unsigned i = 0; i < c->info.functions.timer.number; i++) run_clock(c, &c->timer[i], D_TIMER, i, now);
+    for (unsigned i = 0; i < c->info.functions.watchdog.number; i++) run_clock(c, &c->watchdog[i], D_WATCHDOG, i, now);
+}
+
+/* Counter i counts the edges of digital input i that its options name (rising by default). */
+static void count_edges(card_t *c, uint32_t before, uint32_t after)
+{
+    for (unsigned i = 0; i < c->info.functions.counter.number_counters; i++) {
+        unit_t *u = &c->counter[i];
+        uint32_t edges = u->options & (COUNTER_FALLING_EDGE_COUNT | COUNTER_RISING_EDGE_COUNT);
+        uint32_t edge = after >> i & 1 ? COUNTER_RISING_EDGE_COUNT : COUNTER_FALLING_EDGE_COUNT;
+        if (!u->started || !((before ^ after) >> i & 1)) continue;
+        if (!(edges ? edges & edge : edge == COUNTER_RISING_EDGE_COUNT)) continue;
+        u->value += counts_up(u) ? 1 : -1;
+        if (u->value != end_value(u)) continue;
+        expire(c, u, D_COUNTER, i);
+        if (u->options & SINGLE_CYCLE) u->started = 0;
+        else u->value = start_value(u);
+    }
+}
+
+static void inputs_changed(card_t *c, uint32_t before)
+{
+    count_edges(c, before, inputs(c));
+}
+
+/* Unit `index` of the kind that the call's domain names; NULL, with *rc set, if the card has no such
+ * unit or it must be initialized and is not. */
+static unit_t *unit(card_t *c, uint8_t index, int need_init, uint32_t *rc)
+{
+    const CALLALOR_FUNCTION_INFORMATIONS *f = &c->info.functions;
+    int d = cur.domain;
+    const char *what = d == D_TIMER ? "timer" : d == D_WATCHDOG ? "watchdog" : "counter";
+    unsigned n = d == D_TIMER ? f->timer.number : d == D_WATCHDOG ? f->watchdog.number : f->counter.number_counters;
+    if (index >= n) {
+        *rc = fail(cur.function, R_OUT_OF_BOUNDS, "%s %u out of bounds, card %s has %u %ss", what, index, c->info.id, n, what);
+        return NULL;
+    }
+    unit_t *u = (d == D_TIMER ? c->timer : d == D_WATCHDOG ? c->watchdog : c->counter) + index;
+    if (need_init && !u->init) {
+        *rc = fail(cur.function, R_NOT_INITIALIZED, "%s %u of card %s is not initialized", what, index, c->info.id);
+        return NULL;
+    }
+    return u;
+}
+
+static uint32_t init_unit(unit_t *u, uint32_t reload, uint32_t options, uint32_t valid_options, uint64_t tick_ns)
+{
+    if (options & ~valid_options)
+        return fail(F_INIT, R_INVALID_OPTION, "options 0x%X not within the valid options 0x%X", options, valid_options);
+    *u = (unit_t){ .init = 1, .irq = u->irq, .reload = reload, .options = options, .tick_ns = tick_ns };
+    u->value = start_value(u);
+    return 0;
+}
+
+static uint32_t init_clock(const char *name, int domain, const char *device_id, uint8_t index, int timebase,
+                           uint16_t reload, uint32_t options)
+{
+    ENTER_AS(name, domain, F_INIT, device_id);
+    const TIMER_INFORMATIONS *info = domain == D_TIMER ? &c->info.functions.timer : &c->info.functions.watchdog;
+    static const uint64_t tick_ns[] = { 1000, 1000000, 1000000000 };
+    unit_t *u = unit(c, index, 0, &rc);
+    if (!u) LEAVE;
+    if (timebase < 0 || timebase > 3)
+        rc = fail(F_CHECK_TIMEBASE, R_INVALID_TIMEBASE, "timebase %d unknown", timebase);
+    else if (timebase == 3 && !c->custom_hz)
+        rc = fail(F_CHECK_TIMEBASE, R_INVALID_TIMEBASE, "the custom timebase needs CallaLorSetCustomTimerFrequency first");
+    else if (reload < info->min_reload_value[timebase] || reload > info->max_reload_value[timebase])
+        rc = fail(F_CHECK_RELOAD_VALUE, R_OUT_OF_BOUNDS, "reload %u out of bounds %u..%u for timebase %d", reload,
+                  info->min_reload_value[timebase], info->max_reload_value[timebase], timebase);
+    else
+        rc = init_unit(u, reload, options, info->valid_options,
+                       timebase == 3 ? (c->custom_hz > 1000000000u ? 1 : 1000000000u / c->custom_hz) : tick_ns[timebase]);
+    LEAVE;
+}
+
+/* Start, stop, trigger, read and interrupt switches of one unit, all behind its init. */
+static uint32_t unit_call(const char *name, int domain, int function, const char *device_id, uint8_t index,
+                          uint32_t *value, uint8_t *is_started, uint8_t *software_trigger, uint8_t *has_expired)
+{
+    ENTER_AS(name, domain, function, device_id);
+    unit_t *u = unit(c, index, 1, &rc);
+    if (u) switch (function) {
+    case F_START: restart(u), u->started = 1, u->trigger = 0, u->expired = 0; break;
+    case F_STOP: u->started = 0; break;
+    case F_TRIGGER: restart(u), u->trigger = 1; break;
+    case F_ENABLE_INTERRUPT: u->irq = 1; break;
+    case F_DISABLE_INTERRUPT: u->irq = 0; break;
+    case F_READ_STATUS: *is_started = u->started, *software_trigger = u->trigger, *has_expired = u->expired;
+    /* fall through */
+    case F_READ_VALUE: *value = u->value; break;
+    }
+    LEAVE;
+}
+
+#define UNIT_CALL(domain, function, device_id, index) unit_call(__func__, domain, function, device_id, index, 0, 0, 0, 0)
+#define UNIT_READ(domain, function, device_id, index, ...) unit_call(__func__, domain, function, device_id, index, __VA_ARGS__)
+
+uint32_t CallaLorSetCustomTimerFrequency(const char *device_id, uint32_t frequency)
+{
+    ENTER(D_TIMER, F_CONVERT_FREQ, device_id);
+    if (frequency == 0) rc = fail(F_CONVERT_FREQ, R_INVALID_PARAMETER, "frequency 0 Hz");
+    else c->custom_hz = frequency;
+    LEAVE;
+}
+
+uint32_t CallaLorInitTimer(const char *device_id, uint8_t timer_id, int timebase, uint16_t reload_value, uint32_t options)
+{
+    return init_clock(__func__, D_TIMER, device_id, timer_id, timebase, reload_value, options);
+}
+
+uint32_t CallaLorStartTimer(const char *device_id, uint8_t timer_id) { return UNIT_CALL(D_TIMER, F_START, device_id, timer_id); }
+uint32_t CallaLorStopTimer(const char *device_id, uint8_t timer_id) { return UNIT_CALL(D_TIMER, F_STOP, device_id, timer_id); }
+uint32_t CallaLorTriggerTimer(const char *device_id, uint8_t timer_id) { return UNIT_CALL(D_TIMER, F_TRIGGER, device_id, timer_id); }
+uint32_t CallaLorEnableTimerInterrupt(const char *device_id, uint8_t timer_id)
+{
+    return UNIT_CALL(D_TIMER, F_ENABLE_INTERRUPT, device_id, timer_id);
+}
+uint32_t CallaLorDisableTimerInterrupt(const char *device_id, uint8_t timer_id)
+{
+    return UNIT_CALL(D_TIMER, F_DISABLE_INTERRUPT, device_id, timer_id);
+}
+uint32_t CallaLorReadTimerValue(const char *device_id, uint8_t timer_id, uint32_t *read_value)
+{
+    return UNIT_READ(D_TIMER, F_READ_VALUE, device_id, timer_id, read_value, 0, 0, 0);
+}
+uint32_t CallaLorReadTimerStatus(const char *device_id, uint8_t timer_id, uint32_t *read_value, uint8_t *is_started,
+                                 uint8_t *software_trigger, uint8_t *has_expired)
+{
+    return UNIT_READ(D_TIMER, F_READ_STATUS, device_id, timer_id, read_value, is_started, software_trigger, has_expired);
+}
+
+uint32_t CallaLorInitWatchdog(const char *device_id, uint8_t watchdog_id, int timebase, uint16_t reload_value,
+                              uint32_t options)
+{
+    return init_clock(__func__, D_WATCHDOG, device_id, watchdog_id, timebase, reload_value, options);
+}
+
+uint32_t CallaLorStartWatchdog(const char *device_id, uint8_t watchdog_id)
+{
+    return UNIT_CALL(D_WATCHDOG, F_START, device_id, watchdog_id);
+}
+uint32_t CallaLorStopWatchdog(const char *device_id, uint8_t watchdog_id)
+{
+    return UNIT_CALL(D_WATCHDOG, F_STOP, device_id, watchdog_id);
+}
+uint32_t CallaLorTriggerWatchdog(const char *device_id, uint8_t watchdog_id)
+{
+    return UNIT_CALL(D_WATCHDOG, F_TRIGGER, device_id, watchdog_id);
+}
+uint32_t CallaLorEnableWatchdogInterrupt(const char *device_id, uint8_t watchdog_id)
+{
+    return UNIT_CALL(D_WATCHDOG, F_ENABLE_INTERRUPT, device_id, watchdog_id);
+}
+uint32_t CallaLorDisableWatchdogInterrupt(const char *device_id, uint8_t watchdog_id)
+{
+    return UNIT_CALL(D_WATCHDOG, F_DISABLE_INTERRUPT, device_id, watchdog_id);
+}
+uint32_t CallaLorReadWatchdogValue(const char *device_id, uint8_t watchdog_id, uint32_t *value)
+{
+    return UNIT_READ(D_WATCHDOG, F_READ_VALUE, device_id, watchdog_id, value, 0, 0, 0);
+}
+uint32_t CallaLorReadWatchdogStatus(const char *device_id, uint8_t watchdog_id, uint32_t *read_value,
+                                    uint8_t *is_started, uint8_t *software_trigger, uint8_t *has_expired)
+{
+    return UNIT_READ(D_WATCHDOG, F_READ_STATUS, device_id, watchdog_id, read_value, is_started, software_trigger,
+                     has_expired);
+}
+
+uint32_t CallaLorInitCounter(const char *device_id, uint8_t counter_id, uint32_t reload_value, uint32_t options)
+{
+    ENTER(D_COUNTER, F_INIT, device_id);
+    const COUNTER_INFORMATIONS *info = &c->info.functions.counter;
+    unit_t *u = unit(c, counter_id, 0, &rc);
+    if (!u) LEAVE;
+    if (reload_value < 1 || reload_value > info->max_reload_value)
+        rc = fail(F_CHECK_RELOAD_VALUE, R_OUT_OF_BOUNDS, "reload %u out of bounds 1..%u", reload_value,
+                  info->max_reload_value);
+    else
+        rc = init_unit(u, reload_value, options, info->valid_options, 0);
+    LEAVE;
+}
+
+uint32_t CallaLorStartCounter(const char *device_id, uint8_t counter_id)
+{
+    return UNIT_CALL(D_COUNTER, F_START, device_id, counter_id);
+}
+uint32_t CallaLorStopCounter(const char *device_id, uint8_t counter_id)
+{
+    return UNIT_CALL(D_COUNTER, F_STOP, device_id, counter_id);
+}
+uint32_t CallaLorEnableCounterInterrupt(const char *device_id, uint8_t counter_id)
+{
+    return UNIT_CALL(D_COUNTER, F_ENABLE_INTERRUPT, device_id, counter_id);
+}
+uint32_t CallaLorDisableCounterInterrupt(const char *device_id, uint8_t counter_id)
+{
+    return UNIT_CALL(D_COUNTER, F_DISABLE_INTERRUPT, device_id, counter_id);
+}
+uint32_t CallaLorReadCounterValue(const char *device_id, uint8_t counter_id, uint32_t *read_value)
+{
+    return UNIT_READ(D_COUNTER, F_READ_VALUE, device_id, counter_id, read_value, 0, 0, 0);
+}
+uint32_t CallaLorReadCounterStatus(const char *device_id, uint8_t counter_id, uint32_t *read_value, uint8_t *is_started,
+                                   uint8_t *software_trigger, uint8_t *has_expired)
+{
+    return UNIT_READ(D_COUNTER, F_READ_STATUS, device_id, counter_id, read_value, is_started, software_trigger,
+                     has_expired);
 }

@@ -8,6 +8,18 @@ public abstract class CardTest : IDisposable
 {
     protected readonly Device Card = DeviceDiscovery.GetDeviceFromId("sv-pcie-0");
 
+    /// <summary>Polls <paramref name="condition"/> until it holds or 5 s have passed.</summary>
+    protected static bool Eventually(Func<bool> condition)
+    {
+        var deadline = DateTime.UtcNow.AddSeconds(5);
+        while (!condition())
+        {
+            if (DateTime.UtcNow > deadline) return false;
+            Thread.Sleep(1);
+        }
+        return true;
+    }
+
     public virtual void Dispose()
     {
         Card.DigitalIo.SetOutputMemoryOff();
