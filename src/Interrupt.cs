@@ -68,6 +68,18 @@ public sealed class Interrupt {
     private static readonly ConcurrentDictionary<string, InterruptHandler> Handlers = new();
 
     /// <summary>
+    /// Registers <paramref name="handler"/> for this device's interrupts, replacing any earlier one.
+    /// It runs on the native interrupt thread.
+    /// </summary>
+    public unsafe void SetInterruptCallback(InterruptHandler handler) {
+        Handlers[_deviceId] = handler;
+        uint raw;
+        fixed (byte* pId = _device.IdUtf8)
+            raw = CallaLorSetDeviceInterruptCallback((sbyte*)pId, &NativeBridge);
+        SelviVikException.ThrowIfError(raw);
+    }
+
+    /// <summary>
     /// Static trampoline invoked by the C interrupt callback. Resolves the
     /// interrupted device, converts the marshalled data into the public
     /// <see cref="InterruptHandler"/> signature and dispatches it. Faults

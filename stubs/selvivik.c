@@ -77,11 +77,13 @@ _Static_assert(sizeof(INTERRUPT_DATA) == 140, "interrupt data size");
 /* ---- values of the enums in src/Native ------------------------------------------------------- */
 
 enum { PCI, PCIE };
+enum { UNUSED, ON_ZERO, ON_ONE, FALLING_EDGE, RISING_EDGE, ANY_EDGE };
+enum { OR, AND };
 enum { COUNT_DIRECTION_UP = 1, SINGLE_CYCLE = 2, COUNTER_FALLING_EDGE_COUNT = 16, COUNTER_RISING_EDGE_COUNT = 32 };
 enum { CALLALOR_API = 1 };
 enum { D_GENERIC = 0, D_COUNTER = 1, D_DIGIO = 2, D_TIMER = 3, D_WATCHDOG = 4, D_INTERRUPTS = 5, D_DIG_EVENT = 8 };
 enum {
-    F_READ = 1, F_ENABLE_INTERRUPT = 5, F_CHECK_RELOAD_VALUE = 11, F_CHECK_TIMEBASE = 12, F_CHANNEL_RANGE = 16,
+    F_READ = 1, F_INTERRUPT_CALLBACK = 2, F_ENABLE_INTERRUPT = 5, F_CHECK_RELOAD_VALUE = 11, F_CHECK_TIMEBASE = 12, F_CHANNEL_RANGE = 16,
     F_INFO = 17, F_INIT = 18, F_START = 19, F_TRIGGER = 20, F_CONVERT_FREQ = 21, F_STOP = 22, F_READ_VALUE = 23,
     F_READ_STATUS = 24, F_WRITE_DIGOUT = 25, F_INTERRUPT_EVENT = 26, F_INTERRUPT_LOGIC = 27,
     F_UPDATE_DIGITAL_INTERRUPT = 28, F_GET_DIGOUT_STATUS = 29, F_ENSURE_ID = 30, F_TEST = 31,
@@ -104,6 +106,8 @@ typedef struct {
     uint64_t tick_ns, t0, periods;
 } unit_t;
 
+#define FIFO_SIZE 64
+
 typedef struct {
     CALLALOR_DEVICE info;
     uint32_t outputs;    /* inputs read the outputs back (loopback) */
@@ -111,6 +115,13 @@ typedef struct {
     uint8_t memory, vcc, cc;
     uint32_t custom_hz;
     unit_t timer[3], watchdog[1], counter[3];
+    uint8_t events[32], logic[4], digital_irq; /* digital input events, per input and per port */
+    void (*callback)(CALLALOR_DEVICE, INTERRUPT_DATA);
+    uint8_t irq_on;    /* card interrupts enabled: the delivery thread runs */
+    unsigned irq_run;  /* which delivery thread is the current one */
+    pthread_t thread;
+    INTERRUPT_DATA fifo[FIFO_SIZE];
+    unsigned head, queued;
 } card_t;
 
 #define NCARDS 2
@@ -138,6 +149,7 @@ static card_t cards[NCARDS] = {
 };
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+static pthread_cond_t wake = PTHREAD_COND_INITIALIZER; /* something was queued, or delivery must stop */
 
 /* ---- errors ---------------------------------------------------------------------------------- */
 
@@ -378,11 +390,19 @@ static void restart(unit_t *u)
     u->t0 = now_ns(), u->periods = 0, u->value = start_value(u);
 }
 
+/* Queues an interrupt while card interrupts are enabled and the FIFO has room. */
+static void queue_interrupt(card_t *c, uint32_t source, uint32_t mask, uint32_t arg_count, uint32_t arg0, uint32_t arg1)
+{
+    if (!c->irq_on || c->queued == FIFO_SIZE) return;
+    c->fifo[(c->head + c->queued++) % FIFO_SIZE] = (INTERRUPT_DATA){ source, mask, arg_count, { arg0, arg1 } };
+    pthread_cond_broadcast(&wake);
+}
+
 /* A count reached its end. */
 static void expire(card_t *c, unit_t *u, int domain, unsigned index)
 {
-    (void)c, (void)domain, (void)index;
     u->expired = 1;
+    if (u->irq) queue_interrupt(c, domain, 1u << index, 2, index, end_value(u));
 }
 
 /* Brings a running timer or watchdog up to now: it expires at the end of each count and counts
@@ -425,9 +445,36 @@ static void count_edges(card_t *c, uint32_t before, uint32_t after)
     }
 }
 
+static int event_matches(int type, unsigned was, unsigned is)
+{
+    switch (type) {
+    case ON_ZERO: return !is;
+    case ON_ONE: return is;
+    case FALLING_EDGE: return was && !is;
+    case RISING_EDGE: return !was && is;
+    case ANY_EDGE: return was != is;
+    }
+    return 0;
+}
+
+/* Each port with input events fires when any of them matches (OR) or all of them do (AND). */
+static void digital_events(card_t *c, uint32_t before, uint32_t after)
+{
+    for (unsigned p = 0; p < digital(c)->number_of_ports; p++) {
+        uint32_t used = 0, hit = 0;
+        for (unsigned i = 8 * p; i < 8 * p + 8; i++) {
+            if (c->events[i] == UNUSED) continue;
+            used |= 1u << i;
+            if (event_matches(c->events[i], before >> i & 1, after >> i & 1)) hit |= 1u << i;
+        }
+        if (hit && (c->logic[p] == OR || hit == used)) queue_interrupt(c, D_DIGIO, hit, 2, p, after);
+    }
+}
+
 static void inputs_changed(card_t *c, uint32_t before)
 {
     count_edges(c, before, inputs(c));
+    if (c->digital_irq) digital_events(c, before, inputs(c));
 }
 
 /* Unit `index` of the kind that the call's domain names; NULL, with *rc set, if the card has no such
@@ -612,4 +659,143 @@ uint32_t CallaLorReadCounterStatus(const char *device_id, uint8_t counter_id, ui
 {
     return UNIT_READ(D_COUNTER, F_READ_STATUS, device_id, counter_id, read_value, is_started, software_trigger,
                      has_expired);
+}
+
+/* ---- digital input events -------------------------------------------------------------------- */
+
+static uint32_t check_events(const card_t *c)
+{
+    if (digital(c)->interrupt_mask) return 0;
+    return fail(cur.function, R_NOT_SUPPORTED, "card %s has no digital input interrupts", c->info.id);
+}
+
+static uint32_t set_events(card_t *c, uint64_t channels, int event_type)
+{
+    uint32_t rc = check_events(c);
+    if (rc) return rc;
+    if (channels & ~(uint64_t)digital(c)->interrupt_mask)
+        return fail(F_CHANNEL_RANGE, R_OUT_OF_BOUNDS, "channels 0x%llX out of the interrupt mask 0x%X of card %s",
+                    (unsigned long long)channels, digital(c)->interrupt_mask, c->info.id);
+    if (event_type < UNUSED || event_type > ANY_EDGE)
+        return fail(F_INTERRUPT_EVENT, R_INVALID_PARAMETER, "event type %d unknown", event_type);
+    for (unsigned i = 0; i < 32; i++)
+        if (channels >> i & 1) c->events[i] = (uint8_t)event_type;
+    return 0;
+}
+
+uint32_t CallaLorSetInterruptEventForInputs(const char *device_id, uint32_t channels, int event_type)
+{
+    ENTER(D_DIG_EVENT, F_INTERRUPT_EVENT, device_id);
+    rc = set_events(c, channels, event_type);
+    LEAVE;
+}
+
+uint32_t CallaLorSetInterruptEventForOneInput(const char *device_id, uint8_t channel, int event_type)
+{
+    ENTER(D_DIG_EVENT, F_INTERRUPT_EVENT, device_id);
+    rc = set_events(c, channel < 64 ? 1ull << channel : ~0ull, event_type);
+    LEAVE;
+}
+
+uint32_t CallaLorSetInterruptLogicForPort(const char *device_id, uint8_t port_number, int event_logic)
+{
+    ENTER(D_DIG_EVENT, F_INTERRUPT_LOGIC, device_id);
+    if (!(rc = check_events(c)) && !(rc = check_port(c, port_number))) {
+        if (event_logic != OR && event_logic != AND)
+            rc = fail(F_INTERRUPT_LOGIC, R_INVALID_PARAMETER, "event logic %d unknown", event_logic);
+        else c->logic[port_number] = (uint8_t)event_logic;
+    }
+    LEAVE;
+}
+
+uint32_t CallaLorEnableDigitalInterrupt(const char *device_id)
+{
+    ENTER(D_DIG_EVENT, F_UPDATE_DIGITAL_INTERRUPT, device_id);
+    if (!(rc = check_events(c))) c->digital_irq = 1;
+    LEAVE;
+}
+
+uint32_t CallaLorDisableDigitalInterrupt(const char *device_id)
+{
+    ENTER(D_DIG_EVENT, F_UPDATE_DIGITAL_INTERRUPT, device_id);
+    if (!(rc = check_events(c))) c->digital_irq = 0;
+    LEAVE;
+}
+
+/* ---- interrupt delivery ---------------------------------------------------------------------- */
+
+/* The card's delivery thread: hands queued interrupts to the callback one at a time, holding no
+ * lock, and brings the card's timers up to date at least every millisecond. */
+static void *deliver(void *arg)
+{
+    card_t *c = arg;
+    pthread_mutex_lock(&lock);
+    for (unsigned run = c->irq_run; c->irq_on && c->irq_run == run;) {
+        advance(c);
+        if (c->queued) {
+            INTERRUPT_DATA data = c->fifo[c->head];
+            CALLALOR_DEVICE info = c->info;
+            void (*callback)(CALLALOR_DEVICE, INTERRUPT_DATA) = c->callback;
+            c->head = (c->head + 1) % FIFO_SIZE, c->queued--;
+            pthread_mutex_unlock(&lock);
+            if (callback) callback(info, data);
+            pthread_mutex_lock(&lock);
+        } else {
+            struct timespec t;
+            clock_gettime(CLOCK_REALTIME, &t);
+            t.tv_nsec += 1000000;
+            if (t.tv_nsec >= 1000000000) t.tv_sec++, t.tv_nsec -= 1000000000;
+            pthread_cond_timedwait(&wake, &lock, &t);
+        }
+    }
+    pthread_mutex_unlock(&lock);
+    return NULL;
+}
+
+uint32_t CallaLorSetDeviceInterruptCallback(const char *device_id, void (*interrupt_callback)(CALLALOR_DEVICE, INTERRUPT_DATA))
+{
+    ENTER(D_INTERRUPTS, F_INTERRUPT_CALLBACK, device_id);
+    c->callback = interrupt_callback;
+    LEAVE;
+}
+
+uint32_t CallaLorEnableDeviceInterrupts(const char *device_id)
+{
+    ENTER(D_INTERRUPTS, F_ENABLE_INTERRUPT, device_id);
+    if (!c->callback)
+        rc = fail(F_ENABLE_INTERRUPT, R_NOT_INITIALIZED, "card %s has no interrupt callback", c->info.id);
+    else if (!c->irq_on) {
+        c->irq_on = 1, c->irq_run++;
+        pthread_create(&c->thread, NULL, deliver, c);
+    }
+    LEAVE;
+}
+
+/* Stops delivery and waits for the thread, unless the callback itself calls this. */
+uint32_t CallaLorDisableDeviceInterrupts(const char *device_id)
+{
+    ENTER(D_INTERRUPTS, F_DISABLE_INTERRUPT, device_id);
+    if (!c->irq_on) LEAVE;
+    pthread_t thread = c->thread;
+    c->irq_on = 0;
+    pthread_cond_broadcast(&wake);
+    pthread_mutex_unlock(&lock);
+    if (pthread_equal(thread, pthread_self())) pthread_detach(thread);
+    else pthread_join(thread, NULL);
+    return 0;
+}
+
+uint32_t CallaLorTestDeviceInterrupts(const char *device_id)
+{
+    ENTER(D_INTERRUPTS, F_TEST, device_id);
+    if (!c->irq_on) rc = fail(F_TEST, R_INVALID_STATE, "interrupts of card %s are disabled", c->info.id);
+    else queue_interrupt(c, D_INTERRUPTS, 0, 0, 0, 0);
+    LEAVE;
+}
+
+uint32_t CallaLorClearInterruptFifo(const char *device_id)
+{
+    ENTER(D_INTERRUPTS, F_INTERRUPT_CALLBACK, device_id);
+    c->queued = 0;
+    LEAVE;
 }
