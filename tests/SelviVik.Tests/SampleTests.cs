@@ -7,7 +7,7 @@ namespace SelviVik.Tests;
 public class SampleTests
 {
     [Fact]
-    public void Sample_InDigitalModeWithVerify_WritesTheMaskReadsItBackAndExitsZero()
+    public async Task Sample_InDigitalModeWithVerify_WritesTheMaskReadsItBackAndExitsZero()
     {
         var start = new ProcessStartInfo("dotnet")
         {
@@ -19,14 +19,23 @@ public class SampleTests
             start.ArgumentList.Add(arg);
         using var sample = Process.Start(start)!;
         sample.StandardInput.Close();
-        var output = sample.StandardOutput.ReadToEndAsync();
-        if (!sample.WaitForExit(30000)) sample.Kill();
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+        string output;
+        try
+        {
+            output = await sample.StandardOutput.ReadToEndAsync(timeout.Token);
+            await sample.WaitForExitAsync(timeout.Token);
+        }
+        finally
+        {
+            if (!sample.HasExited) sample.Kill();
+        }
 
         Assert.Equal(0, sample.ExitCode);
-        Assert.Contains("Using sv-pcie-0 (SelviVik PCIe-1616 Zeitgeber)", output.Result);
-        Assert.Contains("Output status: 0x00001234", output.Result);
-        Assert.Contains("Inputs:        0x00001234", output.Result);
-        Assert.Contains("[OK] Output status matches what was written", output.Result);
+        Assert.Contains("Using sv-pcie-0 (SelviVik PCIe-1616 Zeitgeber)", output);
+        Assert.Contains("Output status: 0x00001234", output);
+        Assert.Contains("Inputs:        0x00001234", output);
+        Assert.Contains("[OK] Output status matches what was written", output);
     }
 
     /// <summary>Runs <paramref name="run"/> with <paramref name="input"/> as the console's input.</summary>

@@ -18,9 +18,9 @@ public class TimerTests : CardTest
         timer.DisableTimerInterrupt(0);
 
         timer.StartTimer(0);
-        Thread.Sleep(30);
+        Thread.Sleep(100);
         uint moved = timer.ReadTimerValue(0);
-        Assert.InRange(moved, 1u, 990u);
+        Assert.InRange(moved, 1u, 900u);
         timer.TriggerTimer(0);
         var triggered = timer.ReadTimerStatus(0);
         Assert.True(triggered.IsStarted && triggered.SoftwareTrigger && !triggered.HasExpired);

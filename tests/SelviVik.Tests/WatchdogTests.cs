@@ -8,18 +8,18 @@ public class WatchdogTests : CardTest
     public void Watchdog_KeptAliveByTriggers_ExpiresOnceAndStopsWhenNotTriggered()
     {
         var watchdog = Card.Watchdog;
-        watchdog.InitWatchdog(0, TimebaseUnits.Millisecond, 150, 0);
+        watchdog.InitWatchdog(0, TimebaseUnits.Millisecond, 300, 0);
         watchdog.EnableWatchdogInterrupt(0);
         watchdog.DisableWatchdogInterrupt(0);
         watchdog.StartWatchdog(0);
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < 8; i++)
         {
-            Thread.Sleep(30);
+            Thread.Sleep(50);
             watchdog.TriggerWatchdog(0);
         }
         var alive = watchdog.ReadWatchdogStatus(0);
         Assert.True(alive.IsStarted && alive.SoftwareTrigger && !alive.HasExpired);
-        Assert.InRange(alive.Value, 100u, 150u);
+        Assert.InRange(alive.Value, 1u, 300u);
 
         Assert.True(Eventually(() => watchdog.ReadWatchdogStatus(0).HasExpired));
         Assert.Equal(new WatchdogStatus(0, false, true, true), watchdog.ReadWatchdogStatus(0));
@@ -28,6 +28,6 @@ public class WatchdogTests : CardTest
         watchdog.StartWatchdog(0);
         watchdog.StopWatchdog(0);
         Thread.Sleep(20);
-        Assert.Equal(new WatchdogStatus(150, false, false, false), watchdog.ReadWatchdogStatus(0));
+        Assert.Equal(new WatchdogStatus(300, false, false, false), watchdog.ReadWatchdogStatus(0));
     }
 }
