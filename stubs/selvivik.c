@@ -416,7 +416,9 @@ static void run_clock(card_t *c, unit_t *u, int domain, unsigned index, uint64_t
         expire(c, u, domain, index);
         return;
     }
-    for (; u->periods < n / u->reload; u->periods++) expire(c, u, domain, index);
+    uint64_t due = n / u->reload;
+    if (due - u->periods > FIFO_SIZE) u->periods = due - FIFO_SIZE; /* more would not fit the FIFO */
+    for (; u->periods < due; u->periods++) expire(c, u, domain, index);
     n %= u->reload;
     u->value = counts_up(u) ? (uint32_t)n : u->reload - (uint32_t)n;
 }
@@ -433,9 +435,9 @@ static void count_edges(card_t *c, uint32_t before, uint32_t after)
 {
     for (unsigned i = 0; i < c->info.functions.counter.number_counters; i++) {
         unit_t *u = &c->counter[i];
+        if (!u->started || !((before ^ after) >> i & 1)) continue;
         uint32_t edges = u->options & (COUNTER_FALLING_EDGE_COUNT | COUNTER_RISING_EDGE_COUNT);
         uint32_t edge = after >> i & 1 ? COUNTER_RISING_EDGE_COUNT : COUNTER_FALLING_EDGE_COUNT;
-        if (!u->started || !((before ^ after) >> i & 1)) continue;
         if (!(edges ? edges & edge : edge == COUNTER_RISING_EDGE_COUNT)) continue;
         u->value += counts_up(u) ? 1 : -1;
         if (u->value != end_value(u)) continue;
