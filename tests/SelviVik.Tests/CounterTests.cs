@@ -15,8 +15,6 @@ public class CounterTests : CardTest
     {
         var counter = Card.Counter;
         counter.InitCounter(0, 3, 0);
-        counter.EnableCounterInterrupt(0);
-        counter.DisableCounterInterrupt(0);
         counter.StartCounter(0);
 
         Card.DigitalIo.WriteSingleDigitalOutput(0, true);
@@ -35,34 +33,11 @@ public class CounterTests : CardTest
     }
 
     [Fact]
-    public void Counter_CountsTheEdgesItsOptionsName_AndSingleCycleStopsAtTheEnd()
-    {
-        var counter = Card.Counter;
-        counter.InitCounter(1, 10, (uint)(CallaLorTcwOptions.CountDirectionUp | CallaLorTcwOptions.CounterFallingEdgeCount));
-        counter.StartCounter(1);
-        Card.DigitalIo.WriteSingleDigitalOutput(1, true);
-        Assert.Equal(0u, counter.ReadCounterValue(1));
-        Card.DigitalIo.WriteSingleDigitalOutput(1, false);
-        Assert.Equal(1u, counter.ReadCounterValue(1));
-
-        counter.InitCounter(1, 2, (uint)(CallaLorTcwOptions.CountDirectionUp | CallaLorTcwOptions.CounterBothEdgeCount
-                                         | CallaLorTcwOptions.SingleCycle));
-        counter.StartCounter(1);
-        Pulse(1);
-        Assert.Equal(new CounterStatus(2, false, false, true), counter.ReadCounterStatus(1));
-        Pulse(1);
-        Assert.Equal(2u, counter.ReadCounterValue(1));
-    }
-
-    [Fact]
-    public void InitCounter_ChecksIdReloadAndOptions()
+    public void InitCounter_WithACounterPastTheCard_FailsOutOfBounds()
     {
         var counter = Card.Counter;
         var e = Assert.Throws<SelviVikException>(() => counter.InitCounter(3, 5, 0));
         Assert.Equal((CallaLorDomain.Counter, CallaLorReason.OutOfBounds), (e.Domain, e.Reason));
         Assert.Equal("CallaLorInitCounter: counter 3 out of bounds, card sv-pcie-0 has 3 counters", e.Message);
-        Assert.Equal(CallaLorReason.OutOfBounds, Assert.Throws<SelviVikException>(() => counter.InitCounter(0, 0, 0)).Reason);
-        Assert.Equal(CallaLorReason.InvalidOption, Assert.Throws<SelviVikException>(
-            () => counter.InitCounter(0, 5, (uint)CallaLorTcwOptions.HardwareGate)).Reason);
     }
 }

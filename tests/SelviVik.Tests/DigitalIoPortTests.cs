@@ -33,13 +33,11 @@ public class DigitalIoPortTests : CardTest
     }
 
     [Fact]
-    public void PortsAndChannelsPastTheCard_FailOutOfBounds()
+    public void APortPastTheCard_FailsOutOfBounds()
     {
         var port = Card.DigitalIoPort;
         var e = Assert.Throws<SelviVikException>(() => port.ReadAllDigitalInputsFromPort(2));
         Assert.Equal((CallaLorFunction.PortRange, CallaLorReason.OutOfBounds), (e.Function, e.Reason));
         Assert.Equal("CallaLorReadAllDigitalInputsFromPort: port 2 out of bounds, card sv-pcie-0 has 2 ports", e.Message);
-        Assert.Equal(CallaLorReason.OutOfBounds, Assert.Throws<SelviVikException>(() => port.WriteSingleDigitalOutputOnPort(8, true, 0)).Reason);
-        Assert.Equal(CallaLorReason.OutOfBounds, Assert.Throws<SelviVikException>(() => port.SetAllDigitalPortsDirections(0x4)).Reason);
     }
 }

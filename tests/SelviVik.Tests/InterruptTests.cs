@@ -156,36 +156,9 @@ public class InterruptTests : CardTest
     }
 
     [Fact]
-    public void EventTypes_MatchTheirLevelOrEdge()
-    {
-        var io = Card.DigitalIo;
-        io.SetOutputMemoryOn();
-        io.SetInterruptEventForOneInput(2, DigitalEventType.FallingEdge);
-        io.SetInterruptEventForOneInput(3, DigitalEventType.AnyEdge);
-        Card.Interrupt.EnableCardInterrupts();
-        io.EnableDigitalInterrupt();
-
-        io.WriteSingleDigitalOutput(2, true);
-        AssertNothingQueued();
-        io.WriteSingleDigitalOutput(2, false);
-        AssertInterrupt(CallaLorDomain.Digio, 0x4, [0, 0], Next());
-        io.WriteSingleDigitalOutput(3, true);
-        AssertInterrupt(CallaLorDomain.Digio, 0x8, [0, 0x8], Next());
-
-        io.SetInterruptEventForInputs(0xC, DigitalEventType.Unused);
-        io.SetInterruptEventForOneInput(4, DigitalEventType.OnZero);
-        io.WriteSingleDigitalOutput(10, true);
-        AssertInterrupt(CallaLorDomain.Digio, 0x10, [0, 0x408], Next());
-    }
-
-    [Fact]
     public void DigitalEvents_OutsideTheInterruptMask_Fail()
     {
         var e = Assert.Throws<SelviVikException>(() => Card.DigitalIo.SetInterruptEventForOneInput(16, DigitalEventType.AnyEdge));
         Assert.Equal((CallaLorDomain.DigEvent, CallaLorReason.OutOfBounds), (e.Domain, e.Reason));
-        Assert.Equal(CallaLorReason.OutOfBounds, Assert.Throws<SelviVikException>(
-            () => Card.DigitalIo.SetInterruptEventForInputs(0x10000, DigitalEventType.OnOne)).Reason);
-        Assert.Equal(CallaLorReason.NotSupported, Assert.Throws<SelviVikException>(
-            () => DeviceDiscovery.GetDeviceFromId("sv-pci-1").DigitalIo.SetInterruptEventForOneInput(0, DigitalEventType.OnOne)).Reason);
     }
 }

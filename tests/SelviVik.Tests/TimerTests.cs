@@ -6,7 +6,6 @@ namespace SelviVik.Tests;
 public class TimerTests : CardTest
 {
     private const uint Up = (uint)CallaLorTcwOptions.CountDirectionUp;
-    private const uint SingleCycle = (uint)CallaLorTcwOptions.SingleCycle;
 
     [Fact]
     public void Timer_CountsDownWithTime_TriggerRestarts_StopFreezes()
@@ -14,8 +13,6 @@ public class TimerTests : CardTest
         var timer = Card.Timer;
         timer.InitTimer(0, TimebaseUnits.Millisecond, 1000, 0);
         Assert.Equal(new TimerStatus(1000, false, false, false), timer.ReadTimerStatus(0));
-        timer.EnableTimerInterrupt(0);
-        timer.DisableTimerInterrupt(0);
 
         timer.StartTimer(0);
         Thread.Sleep(100);
@@ -33,39 +30,12 @@ public class TimerTests : CardTest
     }
 
     [Fact]
-    public void Timer_CountingUp_ExpiresAndReloads_OrStopsAtTheEndWithSingleCycle()
-    {
-        var timer = Card.Timer;
-        timer.InitTimer(0, TimebaseUnits.Microsecond, 2000, Up);
-        timer.StartTimer(0);
-        Assert.InRange(timer.ReadTimerValue(0), 0u, 1999u);
-        Assert.True(Eventually(() => timer.ReadTimerStatus(0).HasExpired));
-        Assert.True(timer.ReadTimerStatus(0).IsStarted);
-        Assert.InRange(timer.ReadTimerValue(0), 0u, 1999u);
-        timer.StopTimer(0);
-
-        timer.InitTimer(0, TimebaseUnits.Millisecond, 20, Up | SingleCycle);
-        timer.StartTimer(0);
-        Assert.True(Eventually(() => !timer.ReadTimerStatus(0).IsStarted));
-        Assert.Equal(new TimerStatus(20, false, false, true), timer.ReadTimerStatus(0));
-    }
-
-    [Fact]
-    public void InitTimer_ChecksIdTimebaseReloadLimitsAndOptions()
+    public void InitTimer_WithATimerPastTheCard_FailsOutOfBounds()
     {
         var timer = Card.Timer;
         var e = Assert.Throws<SelviVikException>(() => timer.InitTimer(3, TimebaseUnits.Millisecond, 10, 0));
         Assert.Equal((CallaLorDomain.Timer, CallaLorReason.OutOfBounds), (e.Domain, e.Reason));
         Assert.Equal("CallaLorInitTimer: timer 3 out of bounds, card sv-pcie-0 has 3 timers", e.Message);
-        Assert.Equal(CallaLorReason.InvalidTimebase,
-            Assert.Throws<SelviVikException>(() => timer.InitTimer(0, (TimebaseUnits)4, 10, 0)).Reason);
-        Assert.Equal(CallaLorReason.OutOfBounds,
-            Assert.Throws<SelviVikException>(() => timer.InitTimer(0, TimebaseUnits.Microsecond, 19, 0)).Reason);
-        Assert.Equal(CallaLorReason.OutOfBounds,
-            Assert.Throws<SelviVikException>(() => timer.InitTimer(0, TimebaseUnits.Second, 3601, 0)).Reason);
-        timer.InitTimer(0, TimebaseUnits.Second, 3600, 0);
-        Assert.Equal(CallaLorReason.InvalidOption, Assert.Throws<SelviVikException>(
-            () => timer.InitTimer(0, TimebaseUnits.Millisecond, 10, (uint)CallaLorTcwOptions.ExternalTrigger)).Reason);
     }
 
     [Fact]

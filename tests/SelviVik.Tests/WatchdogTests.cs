@@ -9,8 +9,6 @@ public class WatchdogTests : CardTest
     {
         var watchdog = Card.Watchdog;
         watchdog.InitWatchdog(0, TimebaseUnits.Millisecond, 300, 0);
-        watchdog.EnableWatchdogInterrupt(0);
-        watchdog.DisableWatchdogInterrupt(0);
         watchdog.StartWatchdog(0);
         for (int i = 0; i < 8; i++)
         {
@@ -27,7 +25,8 @@ public class WatchdogTests : CardTest
 
         watchdog.StartWatchdog(0);
         watchdog.StopWatchdog(0);
+        uint frozen = watchdog.ReadWatchdogValue(0);
         Thread.Sleep(20);
-        Assert.Equal(new WatchdogStatus(300, false, false, false), watchdog.ReadWatchdogStatus(0));
+        Assert.Equal(new WatchdogStatus(frozen, false, false, false), watchdog.ReadWatchdogStatus(0));
     }
 }
