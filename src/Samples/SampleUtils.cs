@@ -114,8 +114,7 @@ public static class SampleUtils {
     
     /// Returns the provided value if valid, otherwise prompts the user until a valid number is entered.
     public static int GetValidHex(string? argValue, string prompt, int min, int max) {
-        // The argument is parsed as decimal, unlike interactive input, which is read as hex.
-        if (argValue != null && int.TryParse(argValue, out int val) && val >= min && val <= max) {
+        if (argValue != null && int.TryParse(argValue, System.Globalization.NumberStyles.HexNumber, null, out int val) && val >= min && val <= max) {
             return val;
         }
 
@@ -123,8 +122,7 @@ public static class SampleUtils {
             Console.Write($"{prompt} [0x{min:X4}-0x{max:X4}]: ");
             string? input = Console.ReadLine();
             try {
-                // Accepts a "0x", "0X" or "$" prefix before hex parsing; an out-of-range hex value
-                // loops again without printing the error.
+                // Accepts a "0x", "0X" or "$" prefix before hex parsing.
                 if (input!.StartsWith("0x") || input.StartsWith("0X")) {
                     input = input.Substring(2);
                 } else if (input.StartsWith("$")) {
@@ -134,6 +132,7 @@ public static class SampleUtils {
                 if (input_val >= min && input_val <= max) {
                     return input_val;
                 }
+                Console.WriteLine("[ERROR] Invalid value. Try again.");
             } catch (Exception) {
                 Console.WriteLine("[ERROR] Invalid value. Try again.");
             }
@@ -163,10 +162,9 @@ public static class SampleUtils {
             Environment.Exit(exitCode);
     }
 
-    /// Returns the provided option if not null, otherwise prompts the user until a valid option is entered in the provided list.
+    /// Returns the provided option if it is in the provided list, otherwise prompts the user until a valid option is entered.
     public static string GetValidString(string? argValue, string prompt, string[] acceptedValues) {
-        // A supplied argument is returned as is, without checking it against acceptedValues.
-        if (argValue != null) {
+        if (argValue != null && acceptedValues.Contains(argValue)) {
             return argValue;
         }
         string? ret = null;
@@ -218,7 +216,7 @@ public static class SampleUtils {
             for (int i = 0; i < optionValues.Length; i++) {
                 if (optionValues[i] != 0 && (validOptions & optionValues[i]) == optionValues[i]) {
                     optionIdx += 1;
-                    bool isSelected = (selected & optionValues[i]) != 0;
+                    bool isSelected = (selected & optionValues[i]) == optionValues[i];
                     Console.WriteLine($"  {optionIdx}) {(isSelected ? "[x] " : "[ ] ")}{optionNames[i]}{(optionValues[i] == 1 ? " (default : COUNT_DIRECTION_DOWN)" : "")}");
                 }
             }

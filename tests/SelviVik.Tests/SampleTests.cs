@@ -15,7 +15,7 @@ public class SampleTests
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
         };
-        foreach (var arg in new[] { "Samples.dll", "--mode", "digital", "--card", "sv-pcie-0", "--mask", "4660", "--value", "1", "--verify" })
+        foreach (var arg in new[] { "Samples.dll", "--mode", "digital", "--card", "sv-pcie-0", "--mask", "1234", "--value", "1", "--verify" })
             start.ArgumentList.Add(arg);
         using var sample = Process.Start(start)!;
         sample.StandardInput.Close();
@@ -65,10 +65,22 @@ public class SampleTests
         Assert.Contains("  1) [ ] COUNT_DIRECTION_UP (default : COUNT_DIRECTION_DOWN)", output);
         Assert.Contains("  3) [ ] COUNTER_FALLING_EDGE_COUNT", output);
         Assert.Contains("  5) [x] COUNTER_BOTH_EDGE_COUNT", output);
+        Assert.Contains($"  4) [x] COUNTER_RISING_EDGE_COUNT{Environment.NewLine}  5) [ ] COUNTER_BOTH_EDGE_COUNT", output);
         Assert.DoesNotContain("HARDWARE_GATE", output);
         Assert.Contains("[ERROR] Invalid value. Try again.", output);
 
         Assert.Equal((0u, ""), WithConsole("1\n", () => SampleUtils.GetTcwOptions(0)));
+    }
+
+    [Fact]
+    public void GetValidHexAndGetValidString_TakeAValidArgument_ElsePromptUntilAValidAnswer()
+    {
+        Assert.Equal(0x10, WithConsole("", () => SampleUtils.GetValidHex("10", "Mask", 1, 0xFF)).Result);
+        var (mask, output) = WithConsole("100\n7F\n", () => SampleUtils.GetValidHex(null, "Mask", 1, 0xFF));
+        Assert.Equal(0x7F, mask);
+        Assert.Contains("Mask [0x0001-0x00FF]: [ERROR] Invalid value. Try again.", output);
+
+        Assert.Equal(("1", "Value (0 or 1): "), WithConsole("1\n", () => SampleUtils.GetValidString("5", "Value (0 or 1): ", ["0", "1"])));
     }
 
     [Fact]
