@@ -132,10 +132,10 @@ public static class SampleUtils {
                 if (input_val >= min && input_val <= max) {
                     return input_val;
                 }
-                Console.WriteLine("[ERROR] Invalid value. Try again.");
             } catch (Exception) {
-                Console.WriteLine("[ERROR] Invalid value. Try again.");
+                // An unparsable answer is reported below, like an out-of-range one.
             }
+            Console.WriteLine("[ERROR] Invalid value. Try again.");
         }
     }
 
