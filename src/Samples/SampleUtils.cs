@@ -114,6 +114,10 @@ public static class SampleUtils {
     
     /// Returns the provided value if valid, otherwise prompts the user until a valid number is entered.
     public static int GetValidHex(string? argValue, string prompt, int min, int max) {
+        // The argument takes the same "0x", "0X" or "$" prefix as a typed answer.
+        if (argValue != null && (argValue.StartsWith("0x") || argValue.StartsWith("0X") || argValue.StartsWith("$"))) {
+            argValue = argValue.Substring(argValue.StartsWith("$") ? 1 : 2);
+        }
         if (argValue != null && int.TryParse(argValue, System.Globalization.NumberStyles.HexNumber, null, out int val) && val >= min && val <= max) {
             return val;
         }

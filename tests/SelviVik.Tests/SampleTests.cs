@@ -76,6 +76,7 @@ public class SampleTests
     public void GetValidHexAndGetValidString_TakeAValidArgument_ElsePromptUntilAValidAnswer()
     {
         Assert.Equal(0x10, WithConsole("", () => SampleUtils.GetValidHex("10", "Mask", 1, 0xFF)).Result);
+        Assert.Equal(0x10, WithConsole("1\n", () => SampleUtils.GetValidHex("0x10", "Mask", 1, 0xFF)).Result);
         var (mask, output) = WithConsole("100\n7F\n", () => SampleUtils.GetValidHex(null, "Mask", 1, 0xFF));
         Assert.Equal(0x7F, mask);
         Assert.Contains("Mask [0x0001-0x00FF]: [ERROR] Invalid value. Try again.", output);
