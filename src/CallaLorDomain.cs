@@ -1,5 +1,3 @@
-using static SelviVik.Native.PInvoke;
-
 namespace SelviVik;
 
 using NType = Native;

@@ -1,5 +1,3 @@
-using SelviVik.Native;
-
 namespace SelviVik;
 
 /// <summary>

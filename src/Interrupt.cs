@@ -5,9 +5,6 @@ using static SelviVik.Native.PInvoke;
 
 namespace SelviVik;
 
-using NType = Native;
-
-
 /// <summary>
 /// Thin wrapper over the card-wide interrupt calls for one device; each method passes the device's
 /// UTF-8 id to the native layer and turns a nonzero-style error code into an exception via
