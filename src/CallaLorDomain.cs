@@ -1,18 +1,16 @@
 namespace SelviVik;
 
-using NType = Native;
-
 /// <summary>
 /// Mirrors <c>CALLALOR_DEVICE_TYPE</c>.
 /// </summary>
 public enum CallaLorDeviceType
 {
     /// <summary>PCI device.</summary>
-    Pci = (int)NType.CALLALOR_DEVICE_TYPE.PCI,
+    Pci = (int)Native.CALLALOR_DEVICE_TYPE.PCI,
     /// <summary>PCI Express device.</summary>
-    Pcie = (int)NType.CALLALOR_DEVICE_TYPE.PCIE,
+    Pcie = (int)Native.CALLALOR_DEVICE_TYPE.PCIE,
     /// <summary>MSX-Box device.</summary>
-    Msxe = (int)NType.CALLALOR_DEVICE_TYPE.MSXE,
+    Msxe = (int)Native.CALLALOR_DEVICE_TYPE.MSXE,
 }
 
 /// <summary>
@@ -21,25 +19,25 @@ public enum CallaLorDeviceType
 public enum CallaLorDomain
 {
     /// <summary>Generic domain.</summary>
-    Generic = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_GENERIC,
+    Generic = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_GENERIC,
     /// <summary>Counter domain.</summary>
-    Counter = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_COUNTER,
+    Counter = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_COUNTER,
     /// <summary>Digital I/O domain.</summary>
-    Digio = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_DIGIO,
+    Digio = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_DIGIO,
     /// <summary>Timer domain.</summary>
-    Timer = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_TIMER,
+    Timer = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_TIMER,
     /// <summary>Watchdog domain.</summary>
-    Watchdog = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_WATCHDOG,
+    Watchdog = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_WATCHDOG,
     /// <summary>Interrupts domain.</summary>
-    Interrupts = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_INTERRUPTS,
+    Interrupts = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_INTERRUPTS,
     /// <summary>Linux ioctl domain.</summary>
-    LinuxIoctl = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_LINUX_IOCTL,
+    LinuxIoctl = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_LINUX_IOCTL,
     /// <summary>Windows ioctl domain.</summary>
-    WinIoctl = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_WIN_IOCTL,
+    WinIoctl = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_WIN_IOCTL,
     /// <summary>Digital-event domain.</summary>
-    DigEvent = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_DIG_EVENT,
+    DigEvent = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_DIG_EVENT,
     /// <summary>Plugin domain.</summary>
-    Plugin = (int)NType.CallaLorDomain.CALLALOR_DOMAIN_PLUGIN,
+    Plugin = (int)Native.CallaLorDomain.CALLALOR_DOMAIN_PLUGIN,
 }
 
 /// <summary>
@@ -208,21 +206,21 @@ public enum CallaLorSource
 public enum CallaLorTcwOptions : uint
 {
     /// <summary>Count direction down.</summary>
-    CountDirectionDown = (uint)NType.CALLALOR_TCW_OPTIONS.COUNT_DIRECTION_DOWN,
+    CountDirectionDown = (uint)Native.CALLALOR_TCW_OPTIONS.COUNT_DIRECTION_DOWN,
     /// <summary>Count direction up.</summary>
-    CountDirectionUp = (uint)NType.CALLALOR_TCW_OPTIONS.COUNT_DIRECTION_UP,
+    CountDirectionUp = (uint)Native.CALLALOR_TCW_OPTIONS.COUNT_DIRECTION_UP,
     /// <summary>Counter outputs 1 cut of the number of pulses.</summary>
-    SingleCycle = (uint)NType.CALLALOR_TCW_OPTIONS.SINGLE_CYCLE,
+    SingleCycle = (uint)Native.CALLALOR_TCW_OPTIONS.SINGLE_CYCLE,
     /// <summary>Counting start on synchronous hardware trigger.</summary>
-    ExternalTrigger = (uint)NType.CALLALOR_TCW_OPTIONS.EXTERNAL_TRIGGER,
+    ExternalTrigger = (uint)Native.CALLALOR_TCW_OPTIONS.EXTERNAL_TRIGGER,
     /// <summary>Using a hardware gate input.</summary>
-    HardwareGate = (uint)NType.CALLALOR_TCW_OPTIONS.HARDWARE_GATE,
+    HardwareGate = (uint)Native.CALLALOR_TCW_OPTIONS.HARDWARE_GATE,
     /// <summary>Counts on falling edge.</summary>
-    CounterFallingEdgeCount = (uint)NType.CALLALOR_TCW_OPTIONS.COUNTER_FALLING_EDGE_COUNT,
+    CounterFallingEdgeCount = (uint)Native.CALLALOR_TCW_OPTIONS.COUNTER_FALLING_EDGE_COUNT,
     /// <summary>Counts on rising edge.</summary>
-    CounterRisingEdgeCount = (uint)NType.CALLALOR_TCW_OPTIONS.COUNTER_RISING_EDGE_COUNT,
+    CounterRisingEdgeCount = (uint)Native.CALLALOR_TCW_OPTIONS.COUNTER_RISING_EDGE_COUNT,
     /// <summary>Counts on both edges.</summary>
-    CounterBothEdgeCount = (uint)NType.CALLALOR_TCW_OPTIONS.COUNTER_BOTH_EDGE_COUNT,
+    CounterBothEdgeCount = (uint)Native.CALLALOR_TCW_OPTIONS.COUNTER_BOTH_EDGE_COUNT,
 }
 
 /// <summary>

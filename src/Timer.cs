@@ -2,8 +2,6 @@ using static SelviVik.Native.PInvoke;
 
 namespace SelviVik;
 
-using NType = Native;
-
 /// <summary>Timer status snapshot.</summary>
 public sealed record TimerStatus(
     uint Value,
@@ -29,7 +27,7 @@ public sealed class Timer {
             raw = CallaLorInitTimer(
                 (sbyte*)pId,
                 timerId,
-                (NType.TIMEBASE_UNITS)timebase,
+                (Native.TIMEBASE_UNITS)timebase,
                 reloadValue,
                 options
             );

@@ -2,8 +2,6 @@ using static SelviVik.Native.PInvoke;
 
 namespace SelviVik;
 
-using NType = Native;
-
 /// <summary>Watchdog status snapshot.</summary>
 public sealed record WatchdogStatus(
     uint Value,
@@ -29,7 +27,7 @@ public sealed class Watchdog {
             raw = CallaLorInitWatchdog(
                 (sbyte*)pId,
                 watchdogId,
-                (NType.TIMEBASE_UNITS)timebase,
+                (Native.TIMEBASE_UNITS)timebase,
                 reloadValue,
                 options
             );
