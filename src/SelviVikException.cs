@@ -45,7 +45,7 @@ public class SelviVikException : Exception
         Span<byte> buf = stackalloc byte[1024];
         int n;
         fixed (byte* p = buf)
-            n = (int)PInvoke.CallaLorGetLastError((sbyte*)p, (nuint)1024);
+            n = (int)PInvoke.CallaLorGetLastError((sbyte*)p, 1024);
         // The returned count is used directly as the slice length. A value above 1024 or below
         // zero makes the range throw.
         return System.Text.Encoding.UTF8.GetString(buf[..n]);

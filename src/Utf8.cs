@@ -7,7 +7,6 @@ internal static class Utf8
     {
         // The explicit NUL is appended so native code sees a terminated char*. A string that
         // already contains a NUL is cut short at that point on the native side.
-        var b = System.Text.Encoding.UTF8.GetBytes(s + "\0");
-        return b;
+        return System.Text.Encoding.UTF8.GetBytes(s + "\0");
     }
 }

@@ -175,7 +175,7 @@ public static class SampleUtils {
         while (true) {
             Console.Write(prompt);
             ret = Console.ReadLine();
-            if (acceptedValues.ToList().Where(s => s == ret).ToList().Any()) {
+            if (acceptedValues.Contains(ret)) {
                 return ret;
             }
             Console.WriteLine("\n[ERROR] Invalid input. Try again.");
