@@ -196,7 +196,16 @@ public static class SampleUtils {
         ];
         // Values match CALLALOR_TCW_OPTIONS; index order must match optionNames. Entry 0 is never
         // shown because down counting is the absence of the up bit.
-        uint[] optionValues = [0, 1, 2, 4, 8, 16, 32, 48];
+        uint[] optionValues = [
+            (uint)CallaLorTcwOptions.CountDirectionDown,
+            (uint)CallaLorTcwOptions.CountDirectionUp,
+            (uint)CallaLorTcwOptions.SingleCycle,
+            (uint)CallaLorTcwOptions.ExternalTrigger,
+            (uint)CallaLorTcwOptions.HardwareGate,
+            (uint)CallaLorTcwOptions.CounterFallingEdgeCount,
+            (uint)CallaLorTcwOptions.CounterRisingEdgeCount,
+            (uint)CallaLorTcwOptions.CounterBothEdgeCount
+        ];
         if (validOptions == 0) return 0;
 
         uint selected = 0;
@@ -221,7 +230,7 @@ public static class SampleUtils {
                 if (optionValues[i] != 0 && (validOptions & optionValues[i]) == optionValues[i]) {
                     optionIdx += 1;
                     bool isSelected = (selected & optionValues[i]) == optionValues[i];
-                    Console.WriteLine($"  {optionIdx}) {(isSelected ? "[x] " : "[ ] ")}{optionNames[i]}{(optionValues[i] == 1 ? " (default : COUNT_DIRECTION_DOWN)" : "")}");
+                    Console.WriteLine($"  {optionIdx}) {(isSelected ? "[x] " : "[ ] ")}{optionNames[i]}{(optionValues[i] == (uint)CallaLorTcwOptions.CountDirectionUp ? " (default : COUNT_DIRECTION_DOWN)" : "")}");
                 }
             }
 
